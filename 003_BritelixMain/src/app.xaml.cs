@@ -67,6 +67,7 @@ public partial class App : PrismApplication
         }
         // Logging starts after the base folder is set because the log path is built from it.
         SerilogHelper.InitLog();
+        RegisterEvents();
         // Opts into TLS 1.0, 1.1 and 1.2 for web requests.
         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         this.DispatcherUnhandledException += Application_DispatcherUnhandledException;
@@ -79,7 +80,7 @@ public partial class App : PrismApplication
             Application.Current.Shutdown();
         };
         QUATELOR_API_Client.RefreshLoginName();
-        var v2MainWindow = this.Container.Resolve<Views.v2MainWindow>();
+        var v2MainWindow = this.Container.Resolve<MainWindow>();
         return v2MainWindow;
     }
 

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Britelix.Applications.QuickReply;
 using Britelix.Core;
+using Win.Desktop.WPF;
 
 namespace Britelix.Main.Views
 {
@@ -18,9 +19,28 @@ namespace Britelix.Main.Views
         // 用于定时清零计数器的定时器
         private System.Windows.Threading.DispatcherTimer timer;
 
+        // 设置与日志窗口，各只创建一次
+        private SettingWindow settingWindow;
+        private LogWindow logWindow;
+
         public LeftMenu()
         {
             InitializeComponent();
+            timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(10) };
+            timer.Tick += Timer_Tick;
+            this.MouseLeftButtonDown += LeftMenu_MouseLeftButtonDown;
+        }
+
+        private void BtnSetting_Click(object sender, RoutedEventArgs e)
+        {
+            settingWindow ??= DialogHelp.Container.Resolve<SettingWindow>();
+            settingWindow.Show();
+        }
+
+        private void BtnLog_Click(object sender, RoutedEventArgs e)
+        {
+            logWindow ??= DialogHelp.Container.Resolve<LogWindow>();
+            logWindow.Show();
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Win.Desktop.WPF
+{
+    public static class Apps
+    {
+        public static Application Current { get; set; }
+    }
+}
