@@ -23,10 +23,8 @@ namespace Britelix.Applications.QuickReply
             string tempPath = System.IO.Path.GetTempPath();
             using (var client = new System.Net.WebClient())
             {
-                // The file is written to the temp path plus a backslash plus the name, but the
-                // method returns the path with no separator between them. GetTempPath normally
-                // ends with a separator, which hides the difference.
-                client.DownloadFile($"{storeDomain}/{cosPath}", $"{tempPath}\\{localFileName}");
+                // GetTempPath ends with a separator, so this is the path returned below.
+                client.DownloadFile($"{storeDomain}/{cosPath}", tempPath + localFileName);
             }
 
             return tempPath + localFileName;
@@ -198,29 +196,27 @@ namespace Britelix.Applications.QuickReply
         /// <returns></returns>
         public static async Task<bool> TransferUploadFile(string cosPathKey, string srcPath)
         {
-            // The wait happens before the try block, so an exception between here and the try
-            // leaves the semaphore never released.
             await semaphore.WaitAsync();
-            Log.Information("开始上传=》" +cosPathKey);
-            var cdn = srcPath;
-            BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
-            string appId = cos.Data.id;
-            string storeDomain = cos.Data.config.readDomain;
-            var bucket = cos.Data.config.bucket;
-
-            var knowledgeBusiness = cos.Data.businessList.Where(x => x.businessId == "knowledge").FirstOrDefault();
-            cosPathKey = knowledgeBusiness.fullPathPrefix + @"/" + cosPathKey.Replace("\\", "/");
-            var transferManager = GetTransferManager(cos.Data.config);
-
-            // 创建上传对象
-            var uploadTask = new COSXML.Transfer.COSXMLUploadTask(bucket, cosPathKey);
-            uploadTask.SetSrcPath(cdn);
-            uploadTask.progressCallback = new COSXML.Callback.OnProgressCallback((completed, total) =>
-            {
-            });
-
             try
             {
+                Log.Information("开始上传=》" +cosPathKey);
+                var cdn = srcPath;
+                BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
+                string appId = cos.Data.id;
+                string storeDomain = cos.Data.config.readDomain;
+                var bucket = cos.Data.config.bucket;
+
+                var knowledgeBusiness = cos.Data.businessList.Where(x => x.businessId == "knowledge").FirstOrDefault();
+                cosPathKey = knowledgeBusiness.fullPathPrefix + @"/" + cosPathKey.Replace("\\", "/");
+                var transferManager = GetTransferManager(cos.Data.config);
+
+                // 创建上传对象
+                var uploadTask = new COSXML.Transfer.COSXMLUploadTask(bucket, cosPathKey);
+                uploadTask.SetSrcPath(cdn);
+                uploadTask.progressCallback = new COSXML.Callback.OnProgressCallback((completed, total) =>
+                {
+                });
+
                 COSXML.Transfer.COSXMLUploadTask.UploadTaskResult uploadResult = await transferManager.UploadAsync(uploadTask);
                 Log.Information("上传成功=》" + cosPathKey);
                 // The local source file is deleted only after a successful upload. On failure it
