@@ -187,7 +187,7 @@ namespace Britelix.Applications.QuickReply
             // 发送请求并拿到响应结果
             var response = client.Send(requestMessages);
 
-            (bool success, string result) = InvokeAsyncMethod(() => response.Content.ReadAsStringAsync(), 10);
+            (bool success, string result) = InvokeAsyncMethod(() => response.Content.ReadAsStringAsync(), timeOut * 1000);
             // 判断响应是不是200成功状态值
             if (success && response.IsSuccessStatusCode)
             {
@@ -204,7 +204,7 @@ namespace Britelix.Applications.QuickReply
         }
         /// <summary>
         /// Runs an async delegate on the thread pool and blocks until it finishes. The timeout is
-        /// in milliseconds, so the 10 passed from PostJson allows only 10 ms.
+        /// in milliseconds.
         /// </summary>
         public static (bool success, T data) InvokeAsyncMethod<T>(Func<Task<T>> func, int timeout)
         {
