@@ -12,11 +12,6 @@ namespace Britelix.Tests
 {
     public class MainProgramTests
     {
-        public MainProgramTests()
-        {
-            _ = Stub.Url;
-        }
-
         [Fact]
         public async Task AdsorptionListIsTheEmbeddedOneWithSavedChoicesLaidOver()
         {

@@ -10,6 +10,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -49,6 +50,14 @@ namespace Britelix.Tests
 
             var urls = new CacheSysUrlDto { LoginUrl = Url + "/login", QuatelorServerUrl = Url, AuthServerUrl = Url, CheckUpdateUrl = Url + "/update.xml" };
             typeof(AppConfig).GetProperty("_ServiceUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, urls);
+        }
+
+        /// <summary>
+        /// Runs the set-up above before the first test.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Start()
+        {
         }
 
         static bool Answers()
