@@ -1,4 +1,5 @@
 using Britelix.Main;
+using System;
 
 namespace Britelix.Applications.QuickReply
 {
@@ -28,11 +29,19 @@ namespace Britelix.Applications.QuickReply
             return Get().TokenData?.access_token ?? "";
         }
 
-        public static void SetToken(TokenData tokenData)
+        /// <summary>
+        /// Reads the cache, changes it and writes it back.
+        /// </summary>
+        static void Update(Action<CacheData> change)
         {
             var data = Get();
-            data.TokenData = tokenData;
+            change(data);
             Save(data);
+        }
+
+        public static void SetToken(TokenData tokenData)
+        {
+            Update(data => data.TokenData = tokenData);
         }
 
         public static string GetMainHandle()
@@ -42,9 +51,7 @@ namespace Britelix.Applications.QuickReply
 
         public static void SetMainHandle(string handle)
         {
-            var data = Get();
-            data.MainHandle = handle;
-            Save(data);
+            Update(data => data.MainHandle = handle);
         }
 
         public static int GetWidth()
@@ -54,9 +61,7 @@ namespace Britelix.Applications.QuickReply
 
         public static void SetWidth(int width)
         {
-            var data = Get();
-            data.LeftBoxWidth = width;
-            Save(data);
+            Update(data => data.LeftBoxWidth = width);
         }
     }
 }
