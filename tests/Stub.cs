@@ -41,6 +41,8 @@ namespace Britelix.Tests
             Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{root}/stubs/StubServer/bin/{configuration}/net10.0/StubServer.dll\" --urls {Url}") { RedirectStandardOutput = true });
+            // Its request log is read and dropped, so a full pipe never stalls the server.
+            server.BeginOutputReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill(true);
             for (var i = 0; !Answers(); i++)
             {
