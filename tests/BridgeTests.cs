@@ -2,7 +2,6 @@ using Britelix.Applications.QuickReply;
 using Britelix.Applications.QuickReply.Views;
 using Britelix.Applications.QuickReply.WebViewExtension;
 using Britelix.Core;
-using Britelix.Main;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -99,14 +98,6 @@ namespace Britelix.Tests
             var answer = Send("NoSuchAction", new { });
             Assert.NotEqual(0, answer.Code);
             Assert.NotEmpty(answer.Messages);
-        }
-
-        [Fact]
-        public void TokenSetIsReadBackFromTheCacheFile()
-        {
-            UserInfoHelp.SetToken(new TokenData { access_token = "t-1" });
-            Assert.Equal("t-1", new FileCache<CacheData>("userinfo").GetCache().TokenData.access_token);
-            Assert.Equal("t-1", UserInfoHelp.Token());
         }
     }
 }

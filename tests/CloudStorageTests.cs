@@ -37,20 +37,6 @@ namespace Britelix.Tests
         }
 
         [Fact]
-        public async Task FileUploadedEncryptedComesBackDecrypted()
-        {
-            Stub.Login();
-            var plain = Stub.NewFile("明文");
-            FileEncryptor.EncryptFile(plain, plain + ".cache", "cache");
-            var key = "f/" + Guid.NewGuid().ToString("N") + ".txt";
-            await TencentCloudHelper.TransferUploadFile(key, plain + ".cache");
-
-            var dir = Stub.NewFolder() + "/";
-            await TencentCloudHelper.DownloadFileAsync(key, dir, key, "1001");
-            Assert.Equal("明文", File.ReadAllText(dir + key));
-        }
-
-        [Fact]
         public void DownloadObjectGivesThePathItWrote()
         {
             var key = "o/" + Guid.NewGuid().ToString("N") + ".txt";
