@@ -32,6 +32,15 @@ namespace Britelix.Tests
         }
 
         [Fact]
+        public void LoginKeepsTheTokenUntilTenMinutesBeforeItsLifetimeEnds()
+        {
+            var login = JsonConvert.SerializeObject(new TokenData { access_token = Stub.Login(), expires_in = 7200 });
+            // Hiding the login window after it needs WPF, which the tests leave out.
+            Assert.ThrowsAny<Exception>(() => new RalrivexJSBridge().PostMessage("Login", login));
+            Assert.InRange(UserInfoHelp.Get().TokenData.expires_at, DateTime.Now.AddSeconds(6500), DateTime.Now.AddSeconds(6600));
+        }
+
+        [Fact]
         public void RightBoxScriptRunsThroughTheActionSet()
         {
             string ran = null;

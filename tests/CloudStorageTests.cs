@@ -1,6 +1,7 @@
 using Britelix.Applications.QuickReply;
 using Britelix.Applications.QuickReply.FileManage;
 using Britelix.Core;
+using COSXML.CosException;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,7 @@ namespace Britelix.Tests
             var dir = Stub.NewFolder() + "/";
             var path = await TencentCloudHelper.TransferDownloadObject(key, dir, key, "1001");
             Assert.Equal("内容", File.ReadAllText(path));
+            await Assert.ThrowsAsync<CosServerException>(() => TencentCloudHelper.TransferDownloadObject("t/missing.txt", dir, "t/missing.txt", "1001"));
         }
 
         [Fact]
@@ -55,7 +57,7 @@ namespace Britelix.Tests
         }
 
         [Fact]
-        public async Task QueuedFilesLandDecryptedAndAFailedTaskIsLoggedAndPassed()
+        public async Task QueuedFilesLandDecryptedAndFailedTasksAreLoggedAndPassed()
         {
             var folder = Guid.NewGuid().ToString("N");
             Stub.Upload(folder + "/plain.txt", "未加密");
@@ -63,14 +65,16 @@ namespace Britelix.Tests
             FileEncryptor.EncryptFile(good, good + ".cache", "cache");
             await TencentCloudHelper.TransferUploadFile(folder + "/good.txt", good + ".cache");
 
+            var failures = Stub.ReadLog("log").Split("文件同步失败").Length;
             SyncFilesBackground.TaskList.Enqueue(new SyncTaskDto { Files = new List<string> { "plain.txt" }, FolderId = folder, MerchantId = "1001" });
+            SyncFilesBackground.TaskList.Enqueue(new SyncTaskDto { Files = new List<string> { "missing.txt" }, FolderId = folder, MerchantId = "1001" });
             SyncFilesBackground.TaskList.Enqueue(new SyncTaskDto { Files = new List<string> { "good.txt" }, FolderId = folder, MerchantId = "1001" });
             _ = Task.Run(SyncFilesBackground.Run);
 
             var target = GlobalApp.BaseDirectory + "Knowledge/" + folder + "/good.txt";
-            for (var i = 0; i < 300 && (!File.Exists(target) || File.Exists(target + ".cache")); i++) await Task.Delay(100);
+            for (var i = 0; i < 400 && (!File.Exists(target) || File.Exists(target + ".cache")); i++) await Task.Delay(100);
             Assert.Equal("同步内容", File.ReadAllText(target));
-            Assert.Contains("文件同步失败", Stub.ReadLog("log"));
+            Assert.Equal(failures + 2, Stub.ReadLog("log").Split("文件同步失败").Length);
         }
     }
 }

@@ -75,12 +75,13 @@ namespace Britelix.Applications.QuickReply
             {
                 Log.Information("同步文件2 " + src);
                 // The download goes to a ".cache" file next to the target and is decrypted into
-                // place afterwards. A failed download is only logged.
+                // place afterwards. A failed download is logged and handed on to the caller.
                 await src.DownloadFileAsync(System.IO.Path.GetDirectoryName(dir), desFile + ".cache");
             }
             catch (Exception e)
             {
                    Log.Error(e, "DownloadFileAsync" + cosPath);
+                   throw;
             }
             // This path is built from cosPath, while the download above is named after
             // localFileName, so the two must have the same file name for decryption to find the
@@ -93,7 +94,6 @@ namespace Britelix.Applications.QuickReply
                 System.IO.File.Delete(cache);
             }
 
-            // Returns "OK" even when the download failed.
             return "OK";
         }
         /// <summary>
@@ -136,14 +136,15 @@ namespace Britelix.Applications.QuickReply
             catch (COSXML.CosException.CosClientException e)
             {
                 Console.WriteLine("CosClientException: " + e);
+                throw;
             }
             catch (COSXML.CosException.CosServerException e)
             {
                 Console.WriteLine("CosServerException: " + e.GetInfo());
+                throw;
             }
 
-            // The eTag is discarded, and the same path is returned whether or not the download
-            // succeeded.
+            // The eTag is discarded; a failed download has thrown above.
             return localDir + localFileName;
         }
 

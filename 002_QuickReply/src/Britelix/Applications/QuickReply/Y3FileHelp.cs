@@ -21,9 +21,9 @@ namespace Britelix.Applications.QuickReply
 
             ThreadPool.QueueUserWorkItem((obj) =>
             {
-                Stream st = myrp.GetResponseStream();
+                using Stream st = myrp.GetResponseStream();
 
-                Stream so = new FileStream(save_url, FileMode.Create);
+                using Stream so = new FileStream(save_url, FileMode.Create);
 
                 byte[] by = new byte[1024];
 
@@ -57,9 +57,9 @@ namespace Britelix.Applications.QuickReply
 
             if (myrp == null)    return;
 
-            Stream st = myrp.GetResponseStream();
+            using Stream st = myrp.GetResponseStream();
 
-            Stream so = new FileStream(save_url, FileMode.Create);
+            using Stream so = new FileStream(save_url, FileMode.Create);
 
             byte[] by = new byte[1024];
 

@@ -22,7 +22,7 @@ public class ZipHelp
     {
         try
         {
-            FileStream file = new FileStream(fileName, FileMode.Open);
+            using FileStream file = new FileStream(fileName, FileMode.Open);
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(file);
             file.Close();
@@ -147,7 +147,7 @@ public class ZipHelp
         for (int index = 0; index < files.Length; index++)
         {
             //需要过滤文件
-            if (filterExtenList == null || (filterExtenList != null && !filterExtenList.Any(x => Path.GetExtension(files[index]).Contains(x, StringComparison.OrdinalIgnoreCase))))
+            if (filterExtenList == null || (filterExtenList != null && !filterExtenList.Any(x => Path.GetExtension(files[index]).Equals(x, StringComparison.OrdinalIgnoreCase))))
             {
                 zip.AddFile(files[index], Path.GetRelativePath(rootPath, dirPath));
             }

@@ -27,7 +27,7 @@ namespace Britelix.Applications.QuickReply.Views
                 {
                     access_token = loginData.access_token,
                     expires_in = loginData.expires_in,
-                    expires_at = DateTime.Now.AddMilliseconds(loginData.expires_in - 600),
+                    expires_at = DateTime.Now.AddSeconds(loginData.expires_in - 600),
                     refresh_token = loginData.refresh_token
                 });
                 GlobalApp.LoginSucecss();
