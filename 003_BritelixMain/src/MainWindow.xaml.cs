@@ -51,7 +51,7 @@ namespace Britelix.Main
             {
                 width = 360;
             }
-            // LastWidth keeps the width at startup. The resize timer compares against it to skip a
+            // LastWidth keeps the width last saved. The resize timer compares against it to skip a
             // write when the width ends up unchanged.
             LastWidth = width;
             base.Width = width;
@@ -59,7 +59,7 @@ namespace Britelix.Main
             appCheckUpdate = new AppCheckUpdate();
             appCheckUpdate.CheckUpdata();
 
-            MTitle.Text = "  快回助手 " + appCheckUpdate.GetVersion().TrimEnd('0').TrimEnd('.') + "_Beta";
+            MTitle.Text = "  快回助手 " + System.Text.RegularExpressions.Regex.Replace(appCheckUpdate.GetVersion(), @"\.0$", "") + "_Beta";
             // Only environments other than production show their name in the title, so a test
             // build is easy to tell apart.
             if (!AppConfig.IsPro())
@@ -123,10 +123,11 @@ namespace Britelix.Main
             // The timer is one-shot: it switches itself off, and only the next SizeChanged re-arms
             // it.
             _resizeTimer.IsEnabled = false;
-            // Only a width different from the startup width is persisted.
+            // Only a width different from the one last saved is persisted.
             if (LastWidth != this.Width)
             {
                 UserInfoHelp.SetWidth((Int32)this.Width);
+                LastWidth = (Int32)this.Width;
             }
         }
         private void MainWindow_MouseDoubleClick(object sender, MouseButtonEventArgs e)

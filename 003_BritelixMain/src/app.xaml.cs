@@ -45,9 +45,9 @@ public partial class App : PrismApplication
             // Shows the already running instance's main window by its stored handle before this
             // second instance shuts down.
             Win32API.ShowWindow((IntPtr)Convert.ToInt32(UserInfoHelp.GetMainHandle()), 5);
-            // Shutdown does not return from this method, so the rest of CreateShell still runs in
-            // the second instance.
+            // Shutdown only queues the exit, so the second instance leaves here without a shell.
             App.Current.Shutdown();
+            return null;
         }
         Apps.Current = Application.Current;
         // All program data, logs and caches live under this folder, so it must be set before
