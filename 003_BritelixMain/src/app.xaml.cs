@@ -36,6 +36,9 @@ public partial class App : PrismApplication
     /// </summary>
     protected override Window CreateShell()
     {
+        // All program data, logs and caches live under this folder, so it must be set before
+        // logging or any FileCache use, the stored main window handle included.
+        GlobalApp.BaseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "/快回助手/";//程序文件存储路径
         // 只允许创建一个实例
         mutex = new System.Threading.Mutex(true, "Britelix.Main");
         // The mutex is created with initial ownership, so a zero-timeout wait fails only when
@@ -50,9 +53,6 @@ public partial class App : PrismApplication
             return null;
         }
         Apps.Current = Application.Current;
-        // All program data, logs and caches live under this folder, so it must be set before
-        // logging or any FileCache use.
-        GlobalApp.BaseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "/快回助手/";//程序文件存储路径
         //首次使用，进行目录迁移
         if (!Directory.Exists(GlobalApp.BaseDirectory))
         {
