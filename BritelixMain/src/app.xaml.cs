@@ -89,7 +89,7 @@ public partial class App : PrismApplication
     }
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
     {
-        moduleCatalog.AddModule<Britelix.Applications.QuickReply.ModuleNameModule>();
+        moduleCatalog.AddModule<Britelix.Applications.QuickReply.QuickReplyModule>();
         moduleCatalog.AddModule<RpaModule>();
     }
 

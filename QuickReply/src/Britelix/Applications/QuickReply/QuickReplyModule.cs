@@ -9,7 +9,7 @@ namespace Britelix.Applications.QuickReply
     /// 快捷回复模块: the quick-reply web view in MainView, the login window when there is no
     /// token, and the background file sync.
     /// </summary>
-    public class ModuleNameModule : IModule
+    public class QuickReplyModule : IModule
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
