@@ -14,7 +14,7 @@ namespace Britelix.Applications.QuickReply.WebViewExtension
 
         public List<WebAgentRules> WebAgentRules { get; set; }
 
-        public void ResourceAgent3()
+        public void LoadLocalResponses()
         {
             resourceResponse = new List<ResourceResponseDto>();
             resourceResponse.Add(new ResourceResponseDto
