@@ -17,8 +17,6 @@ namespace Britelix.Applications.QuickReply
             BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
             // Throws NullReferenceException if the config request gave no Data, for example on
             // Code -1 without data.
-            string region = cos.Data.config.region;
-            string appId = cos.Data.id;
             string storeDomain = cos.Data.config.readDomain;
             string tempPath = System.IO.Path.GetTempPath();
             using (var client = new System.Net.WebClient())
@@ -40,8 +38,6 @@ namespace Britelix.Applications.QuickReply
                 if (_cdnReadDomain == null)
                 {
                     BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
-                    string region = cos.Data.config.region;
-                    string appId = cos.Data.id;
                     _cdnReadDomain = cos.Data.config.readDomain;
 
                 }
@@ -65,9 +61,7 @@ namespace Britelix.Applications.QuickReply
         public static async Task<string> DownloadFileAsync(string cosPath, string localDir, string localFileName, string merchant_id)
         {
             Log.Information("同步文件1 "+ cosPath);
-            // The null-coalescing part never applies, because an interpolated string is never
-            // null.
-            var configPath = $"/Y3_{merchant_id}/1001_{merchant_id}/knowledge/{cosPath.Replace("\\", "/")}" ?? "";
+            var configPath = $"/Y3_{merchant_id}/1001_{merchant_id}/knowledge/{cosPath.Replace("\\", "/")}";
             var src = cdnReadDomain + configPath ;
             var dir = localDir + cosPath;
             var desFile = System.IO.Path.GetFileName(localFileName);
@@ -105,9 +99,6 @@ namespace Britelix.Applications.QuickReply
         public static async Task<string> TransferDownloadObject(string cosPath,string localDir, string localFileName, string merchant_id)
         {
             BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
-            string region = cos.Data.config.region;
-            string appId = cos.Data.id;
-            string storeDomain = cos.Data.config.readDomain;
             var manager = GetTransferManager(cos.Data.config);
             // Throws if no business entry has the id "knowledge".
             var configPath = cos.Data.businessList.Where(x => x.businessId == "knowledge").FirstOrDefault().fullPathPrefix + @"/" + cosPath.Replace("\\", "/");
@@ -126,12 +117,10 @@ namespace Britelix.Applications.QuickReply
                 Console.WriteLine(string.Format("progress = {0:##.##}%", completed * 100.0 / total));
             });
 
-            string retStr = null;
             try
             {
                 COSXML.Transfer.COSXMLDownloadTask.DownloadTaskResult retResult = await manager.DownloadAsync(downloadTask);
                 Console.WriteLine(retResult.GetResultInfo());
-                retStr = retResult.eTag;
             }
             catch (COSXML.CosException.CosClientException e)
             {
@@ -201,10 +190,7 @@ namespace Britelix.Applications.QuickReply
             try
             {
                 Log.Information("开始上传=》" +cosPathKey);
-                var cdn = srcPath;
                 BaseApiResult<CdnInfo> cos = QUATELOR_API_Client.GetCosWriteConfig();
-                string appId = cos.Data.id;
-                string storeDomain = cos.Data.config.readDomain;
                 var bucket = cos.Data.config.bucket;
 
                 var knowledgeBusiness = cos.Data.businessList.Where(x => x.businessId == "knowledge").FirstOrDefault();
@@ -213,7 +199,7 @@ namespace Britelix.Applications.QuickReply
 
                 // 创建上传对象
                 var uploadTask = new COSXML.Transfer.COSXMLUploadTask(bucket, cosPathKey);
-                uploadTask.SetSrcPath(cdn);
+                uploadTask.SetSrcPath(srcPath);
                 uploadTask.progressCallback = new COSXML.Callback.OnProgressCallback((completed, total) =>
                 {
                 });
@@ -222,7 +208,7 @@ namespace Britelix.Applications.QuickReply
                 Log.Information("上传成功=》" + cosPathKey);
                 // The local source file is deleted only after a successful upload. On failure it
                 // is kept so it can be retried.
-                System.IO.File.Delete(cdn);
+                System.IO.File.Delete(srcPath);
                 return true;
             }
             catch (Exception ex)
