@@ -34,7 +34,7 @@ namespace Britelix.Main
                 {
                     FileCache<MainConfigCache> cache = new FileCache<MainConfigCache>("config");
                     // A missing cache file gives an empty config instead of null.
-                    _Config = cache.GetCache() as MainConfigCache ?? new MainConfigCache();
+                    _Config = cache.GetCache() ?? new MainConfigCache();
                 }
                 return MainConfig._Config;
             }

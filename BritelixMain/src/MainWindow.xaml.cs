@@ -102,7 +102,6 @@ namespace Britelix.Main
         {
 
             if (msg == 0x0312) {
-                int num = wideParam.ToInt32();
                 _ = m_HotKeySettings[EHotKeySetting.EHotKeySetting_Paste];
                 handled = true;
             }

@@ -24,7 +24,7 @@ namespace Britelix.Main
             try
             {
                 // 尝试使用默认路径获取可用的 WebView2 版本
-                string availableVersion = CoreWebView2Environment.GetAvailableBrowserVersionString();
+                CoreWebView2Environment.GetAvailableBrowserVersionString();
                 return true;
             }
             catch (Exception)

@@ -80,8 +80,7 @@ public partial class App : PrismApplication
             Application.Current.Shutdown();
         };
         QUATELOR_API_Client.RefreshLoginName();
-        var v2MainWindow = this.Container.Resolve<MainWindow>();
-        return v2MainWindow;
+        return this.Container.Resolve<MainWindow>();
     }
 
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
